@@ -1,0 +1,26 @@
+/*
+ * An ICommand whose Execute does nothing and whose CanExecute always returns true, so bound
+ * controls stay enabled.
+ */
+using System;
+using System.Windows;
+using System.Windows.Input;
+using velviRel.Towary;
+
+namespace velviRel.Command
+{
+    public class ShowMessageCommand : ICommand
+    {
+        public void Execute(object parameter)
+        {
+            
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public event EventHandler CanExecuteChanged;
+    }
+}
