@@ -61,6 +61,7 @@ namespace erpLinker
             Partnerzy_Lista.SynchroTowaryWindow = Towary_Synchronizacja;
             Partnerzy_Lista.SynchroKontrahentowWindow = Kontrahenci_Synchronizacja;
             Partnerzy_Lista.SynchroDokumentowWindow = Dokumenty_Synchronizacja;
+            Ustawienia_Ustawienia.SynchroZamowieniaWindow = new Zamowienia.Synchronizacja();
 
             taskBarIcon = (Hardcodet.Wpf.TaskbarNotification.TaskbarIcon)FindResource("NotifyIcon");
         }

@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
-using SGT.Helpers;
 
 namespace erpLinker
 {
@@ -36,7 +35,7 @@ namespace erpLinker
 			}
 		}
 
-		public static void PobierzPomoc(TextBlock tb, string nazwa, string modul = null)
+		public static void PobierzPomoc(TextBlock tb, string nazwa = "", string modul = null)
 		{
 			try
 			{

@@ -159,7 +159,7 @@ namespace erpLinker.Dokumenty
         /// </summary>
         public void docsSyncBgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Szukanie pierwszego dostawcy do synchronizacji...", ERodzajInfo._info));
+            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Szukanie pierwszego dostawcy do synchronizacji...", ERodzajInfo.Sync));
 
             SyncElementKolejki pierwszeProd = null;
             ErpLinkersApiHelper apiHelper = null;
@@ -168,13 +168,13 @@ namespace erpLinker.Dokumenty
                 pierwszeProd = this.WyliczPierwszyDoSynchronizacji();
                 if (pierwszeProd == null)
                 {
-                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Aktualnie brak elementow do synchronizacji. Następne sprawdzenie za 60 sekund.", ERodzajInfo._mail));
+                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Aktualnie brak elementow do synchronizacji. Następne sprawdzenie za 60 sekund.", ERodzajInfo.StartSynchro));
                 }
                 else
                 {
                     // A progress value of -2 is a signal for ProgressChanged to rebuild the queue
                     // list. It lies outside 0..100, so it never moves the progress bar.
-                    this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Próba synchronizacji z " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo._mail));
+                    this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Próba synchronizacji z " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
                     // While CzyPracuje is true the queue list shows a spinner for this partner.
                     // The finally block always clears it again.
                     pierwszeProd.CzyPracuje = true;
@@ -192,7 +192,7 @@ namespace erpLinker.Dokumenty
                     };
                     try
                     {
-                        this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Pobieram informacje o pakiecie dostawcy", ERodzajInfo._info));
+                        this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Pobieram informacje o pakiecie dostawcy", ERodzajInfo.Sync));
                         // The helper is created per run and logged out in finally. The shared
                         // ERPHelper is reconfigured per partner by UstawErpHelper.
                         apiHelper = new ErpLinkersApiHelper(pierwszeProd.PartnerUstawienia.KodPartnera, null, null, UIManager.Ustawienia.ApiAddress, UIManager.Ustawienia.ApiProtocol);
@@ -217,10 +217,10 @@ namespace erpLinker.Dokumenty
                     #region Sprawdzanie faktur
                     try
                     {
-                        this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Sprawdzanie faktur do pobrania od " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo._mail));
+                        this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Sprawdzanie faktur do pobrania od " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
                         PobierzFakturyOdDostawcy(apiHelper, ptoken, pierwszeProd.PartnerUstawienia, pakietDostawcy);
                     }
-                    catch (Exception ex) { this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd przy operacji pobierania dokumentów od Dostawcy: " + ex.Message, ERodzajInfo._bug)); }
+                    catch (Exception ex) { this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd przy operacji pobierania dokumentów od Dostawcy: " + ex.Message, ERodzajInfo.Blad)); }
                     if (this.docsSyncBgWorker.CancellationPending) { throw new Exception("Zatrzymano przez użytkownika"); }
                     #endregion
 
@@ -228,10 +228,10 @@ namespace erpLinker.Dokumenty
 
                     try
                     {
-                        this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Sprawdzanie zamówień do wysłania dla " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo._mail));
+                        this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Sprawdzanie zamówień do wysłania dla " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
                         WyslijZamowieniaDoDostawcy(apiHelper, pakietDostawcy, pierwszeProd.PartnerUstawienia);
                     }
-                    catch (Exception ex) { this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd przy operacji wysyłania dokumentów do Dostawcy: " + ex.Message, ERodzajInfo._bug)); }
+                    catch (Exception ex) { this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd przy operacji wysyłania dokumentów do Dostawcy: " + ex.Message, ERodzajInfo.Blad)); }
 
                     #endregion
 
@@ -240,10 +240,10 @@ namespace erpLinker.Dokumenty
                     {
                         try
                         {
-                            this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Aktualizowanie flag ZD dla " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo._mail));
+                            this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Aktualizowanie flag ZD dla " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
                             AktualizujStatusyZD(apiHelper, ptoken, pakietDostawcy, pierwszeProd.PartnerUstawienia);
                         }
-                        catch (Exception ex) { this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd przy operacji aktualizowania flag ZD: " + ex.Message, ERodzajInfo._bug)); }
+                        catch (Exception ex) { this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd przy operacji aktualizowania flag ZD: " + ex.Message, ERodzajInfo.Blad)); }
                     }
                     #endregion Sprawdzanie ZD - status
                     // Setting 59 makes Timer_Elapsed count up to 60 on the next tick (showing 00m
@@ -257,7 +257,7 @@ namespace erpLinker.Dokumenty
                 // Errors also shorten the wait to about two seconds. The failed partner is not
                 // picked again at once, because its DataOstatniejOperacji was already stamped.
                 this.timer_Sekund = 59;
-                this.docsSyncBgWorker.ReportProgress(100, new WiadomoscLoga("Błąd: " + ex.Message, ERodzajInfo._bug));
+                this.docsSyncBgWorker.ReportProgress(100, new WiadomoscLoga("Błąd: " + ex.Message, ERodzajInfo.Blad));
             }
             finally
             {
@@ -292,12 +292,12 @@ namespace erpLinker.Dokumenty
             {
                 try
                 {
-                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Sprawdzanie flag FZ podmiotu", ERodzajInfo._info));
+                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Sprawdzanie flag FZ podmiotu", ERodzajInfo.Sync));
                     UstawieniaGlobalne.ERPHelper.Dokumenty.UzupelnijFlagi_FZ();
                 }
                 catch (Exception ex)
                 {
-                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas uzupełniania flag FZ podmitu: " + ex.Message, ERodzajInfo._bug));
+                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas uzupełniania flag FZ podmitu: " + ex.Message, ERodzajInfo.Blad));
                 }
             }
             #endregion
@@ -318,7 +318,7 @@ namespace erpLinker.Dokumenty
             this.Suma = listDostaw.Count;
             this.Idx = 0;
 
-            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Faktur do pobrania: " + listDostaw.Count.ToString(), ERodzajInfo._info));
+            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Faktur do pobrania: " + listDostaw.Count.ToString(), ERodzajInfo.Sync));
             for (int i = 0; i < listDostaw.Count; i++)
             {
                 // Idx is counted before the cancel check, so a cancelled item still counts in the
@@ -347,7 +347,7 @@ namespace erpLinker.Dokumenty
                     if (result != null && !string.IsNullOrWhiteSpace(result.Value))
                     {
                         // operacja udana
-                        this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano dokument " + result.Value, ERodzajInfo._good));
+                        this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano dokument " + result.Value, ERodzajInfo.Sukces));
                         try
                         {
                             // A failure to mark the invoice as received on the service is ignored.
@@ -373,14 +373,14 @@ namespace erpLinker.Dokumenty
                     }
                     else
                     {
-                        this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Nie udało się dodać dokumentu " + preDok.NumerZewnetrzny, ERodzajInfo._bug));
+                        this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Nie udało się dodać dokumentu " + preDok.NumerZewnetrzny, ERodzajInfo.Blad));
                     }
                     #endregion
                     GC.Collect();
                 }
                 catch (Exception ex)
                 {
-                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas operacji na dokumencie " + listDostaw[i].Number + ": " + ex.Message, ERodzajInfo._bug));
+                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas operacji na dokumencie " + listDostaw[i].Number + ": " + ex.Message, ERodzajInfo.Blad));
                 }
                 finally
                 {
@@ -404,12 +404,12 @@ namespace erpLinker.Dokumenty
             {
                 try
                 {
-                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Sprawdzanie flag ZD podmiotu", ERodzajInfo._mail));
+                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Sprawdzanie flag ZD podmiotu", ERodzajInfo.StartSynchro));
                     UstawieniaGlobalne.ERPHelper.Dokumenty.UzupelnijFlagi_ZD();
                 }
                 catch (Exception ex)
                 {
-                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas uzupełniania flag ZD podmitu: " + ex.Message, ERodzajInfo._bug));
+                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas uzupełniania flag ZD podmitu: " + ex.Message, ERodzajInfo.Blad));
                 }
             }
 
@@ -419,7 +419,7 @@ namespace erpLinker.Dokumenty
 
             this.UstawErpHelper(partnerUstawienia);
 
-            int idDostawcy = UstawieniaGlobalne.ERPHelper.Klienci.CzyIstnieje(pakietPartnera.BillingTaxId, ERozpoznajKontrahentaWg._NIPu);
+            int idDostawcy = UstawieniaGlobalne.ERPHelper.Klienci.CzyIstnieje(pakietPartnera.BillingTaxId, ERozpoznajKontrahentaWg.NIP);
             // Without a local contractor for this NIP nothing can be sent. The exception aborts
             // only this step; the caller logs it.
             if (idDostawcy < 1)
@@ -441,7 +441,7 @@ namespace erpLinker.Dokumenty
 
             this.Suma = listaZD.Count;
             this.Idx = 0;
-            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("ZD do wysłania: " + listaZD.Count.ToString(), ERodzajInfo._mail));
+            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("ZD do wysłania: " + listaZD.Count.ToString(), ERodzajInfo.StartSynchro));
             for (int i = 0; i < listaZD.Count; i++)
             {
                 this.Idx++;
@@ -496,7 +496,7 @@ namespace erpLinker.Dokumenty
                             }
                             catch (Exception ex)
                             {
-                                this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Nie udało sie dodać podtytułu z ID do ZD " + listaZD[i].Value + " w Subiekcie - " + ex.Message, ERodzajInfo._warning));
+                                this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Nie udało sie dodać podtytułu z ID do ZD " + listaZD[i].Value + " w Subiekcie - " + ex.Message, ERodzajInfo.Ostrzezenie));
                             }
 
                             try
@@ -508,13 +508,13 @@ namespace erpLinker.Dokumenty
                             }
                             catch (Exception) { }
 
-                            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano dokument " + listaZD[i].Value + " do serwisu", ERodzajInfo._good));
+                            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano dokument " + listaZD[i].Value + " do serwisu", ERodzajInfo.Sukces));
 
                             #endregion
                         }
                         else
                         {
-                            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga(listaZD[i].Value + " - Pominięto ze względu na ustawioną flagę", ERodzajInfo._info));
+                            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga(listaZD[i].Value + " - Pominięto ze względu na ustawioną flagę", ERodzajInfo.Sync));
                             // continue still runs finally, so skipped documents still advance the
                             // progress bar.
                             continue;
@@ -522,13 +522,13 @@ namespace erpLinker.Dokumenty
                     }
                     else
                     {
-                        this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Nie udało się pobrać poprawnie dokumentu " + listaZD[i].Value + " z bazy Subiekta", ERodzajInfo._bug));
+                        this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Nie udało się pobrać poprawnie dokumentu " + listaZD[i].Value + " z bazy Subiekta", ERodzajInfo.Blad));
                     }
                     GC.Collect();
                 }
                 catch (Exception ex)
                 {
-                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas operacji na dokumencie " + listaZD[i].Value + ": " + ex.Message, ERodzajInfo._bug));
+                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas operacji na dokumencie " + listaZD[i].Value + ": " + ex.Message, ERodzajInfo.Blad));
                 }
                 finally
                 {
@@ -549,12 +549,12 @@ namespace erpLinker.Dokumenty
                 #region Uzupelnianie flag
                 try
                 {
-                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Sprawdzanie flag ZD podmiotu", ERodzajInfo._mail));
+                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Sprawdzanie flag ZD podmiotu", ERodzajInfo.StartSynchro));
                     UstawieniaGlobalne.ERPHelper.Dokumenty.UzupelnijFlagi_ZD();
                 }
                 catch (Exception ex)
                 {
-                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas uzupełniania flag ZD podmiotu: " + ex.Message, ERodzajInfo._bug));
+                    this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas uzupełniania flag ZD podmiotu: " + ex.Message, ERodzajInfo.Blad));
                 }
                 #endregion
 
@@ -562,7 +562,7 @@ namespace erpLinker.Dokumenty
                 this.UstawErpHelper(partnerUstawienia);
                 // An unknown supplier NIP silently skips the status update, unlike the sending
                 // step, which throws.
-                int idDostawcy = UstawieniaGlobalne.ERPHelper.Klienci.CzyIstnieje(pakietPartnera.BillingTaxId, ERozpoznajKontrahentaWg._NIPu); if (idDostawcy > 0)
+                int idDostawcy = UstawieniaGlobalne.ERPHelper.Klienci.CzyIstnieje(pakietPartnera.BillingTaxId, ERozpoznajKontrahentaWg.NIP); if (idDostawcy > 0)
                 {
                     DateTime dLimit = DateTime.Now.AddDays(-pakietPartnera.DocumentsBackupDays);
                     List<DbRetUni> listaZD = new List<DbRetUni>();
@@ -618,7 +618,7 @@ namespace erpLinker.Dokumenty
                         }
                         catch (Exception ex)
                         {
-                            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas operacji na dokumencie " + listaZD[i].Value + ": " + ex.Message, ERodzajInfo._bug));
+                            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas operacji na dokumencie " + listaZD[i].Value + ": " + ex.Message, ERodzajInfo.Blad));
                         }
                         finally
                         {
@@ -670,7 +670,7 @@ namespace erpLinker.Dokumenty
         private void docsSyncBgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.progressBar.Value = 0;
-            FunkcjeUI.DodajLogListBox(this.listBoxLogi, new WiadomoscLoga("ZAKOŃCZONO", ERodzajInfo._mail));
+            FunkcjeUI.DodajLogListBox(this.listBoxLogi, new WiadomoscLoga("ZAKOŃCZONO", ERodzajInfo.StartSynchro));
 
             // potrzeba odświeżenia wyświetlanych statusów
             listBoxKolejka.ItemsSource = null;
@@ -684,7 +684,7 @@ namespace erpLinker.Dokumenty
         /// </summary>
         private void UstawErpHelper(PartnerUstawienia ustawieniaPartnera)
         {
-            UstawieniaGlobalne.ERPHelper.Ustawienia.RozpoznajKhPo_GT = ERozpoznajKontrahentaWg._GT;
+            UstawieniaGlobalne.ERPHelper.Ustawienia.RozpoznajKhPo_GT = ERozpoznajKontrahentaWg.NIP;
             UstawieniaGlobalne.ERPHelper.Ustawienia.RozpoznajTwPo_GT = ustawieniaPartnera.Dokumenty_RozpoznawanieProduktow;
             UstawieniaGlobalne.ERPHelper.Ustawienia.GdyNieRozpoznanoTowaru = ustawieniaPartnera.Dokumenty_GdyNieZnalezionoTw;
             KategoriaDokumentu kat = UstawieniaGlobalne.ERPHelper.KategorieDokumentow().FirstOrDefault(x => x.Nazwa.ToLower() == ustawieniaPartnera.Kategoria.ToLower());
@@ -800,7 +800,7 @@ namespace erpLinker.Dokumenty
                 #region Operacje na towarze
                 preDokument.Magazyn = ustawieniaPartnera.MagazynSymbol;
                 preDokument.Kategoria = ustawieniaPartnera.Kategoria;
-                if (ustawieniaPartnera.Dokumenty_RozpoznawanieProduktow == ERozpoznajTowarWg._IndeksKontrahenta)
+                if (ustawieniaPartnera.Dokumenty_RozpoznawanieProduktow == ERozpoznajTowarWg.IndeksKontrahenta)
                 {
                     foreach (var produkt in
 preDokument.Produkty)

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using MELRATRAHelper.PreEncjeERP;
+using SGTHelper.PreEncjeERP;
 using erpLinkerApiConn;
 using System.Windows.Input;
 using erpLinkerApiConn.Entities;
@@ -119,7 +119,7 @@ namespace erpLinker.Kontrahenci
 
         public void khSyncBgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Szukanie pierwszego partnera do synchronizacji...", ERodzajInfo.debug));
+            khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Szukanie pierwszego partnera do synchronizacji...", ERodzajInfo.Sync));
             SyncElementKolejki elKol = null;
             ErpLinkersApiHelper hlprApi = null;
             try
@@ -127,13 +127,13 @@ namespace erpLinker.Kontrahenci
                 elKol = WyliczPierwszyDoSynchronizacji();
                 if (elKol == null)
                 {
-                    khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Aktualnie brak elementow do synchronizacji. Następne sprawdzenie za 60 sekund.", ERodzajInfo.info));
+                    khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Aktualnie brak elementow do synchronizacji. Następne sprawdzenie za 60 sekund.", ERodzajInfo.StartSynchro));
                     return;
                 }
                 // Progress value -2 is a signal, not a percentage. ProgressChanged skips it for
                 // the progress bar and uses it to rebuild the queue list, so the spinner shows for
                 // the partner now working.
-                khSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Próba synchronizacji z " + elKol.PartnerUstawienia.KodPartnera, ERodzajInfo.info));
+                khSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Próba synchronizacji z " + elKol.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
                 elKol.CzyPracuje = true;
                 // The date is stamped before any network call, so a partner that fails still
                 // counts as attempted. It then waits its full interval before
@@ -145,7 +145,7 @@ namespace erpLinker.Kontrahenci
                 // pobranie podstawowych informacji
                 try
                 {
-                    khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Pobieram informacje o pakiecie partnera", ERodzajInfo.debug));
+                    khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Pobieram informacje o pakiecie partnera", ERodzajInfo.Sync));
                     hlprApi = new ErpLinkersApiHelper(elKol.PartnerUstawienia.KodPartnera, null, null, UIManager.Ustawienia.ApiAddress, UIManager.Ustawienia.ApiProtocol);
                     hlprApi.PartnersManager.CheckPartner(parTok);
                     elKol.CzyBylBladPolaczeniaAPI = false;
@@ -168,7 +168,7 @@ namespace erpLinker.Kontrahenci
                 {
                     Suma = li.ListSize;
                     Idx = 0;
-                    khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Kontrahentów do synchronizacji: " + li.ListSize.ToString(), ERodzajInfo.debug));
+                    khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Kontrahentów do synchronizacji: " + li.ListSize.ToString(), ERodzajInfo.Sync));
                     for (int i = 1; i <= li.Pages; i++)
                     {
                         // Cancellation is checked both per page and per customer. A page that has
@@ -194,18 +194,18 @@ namespace erpLinker.Kontrahenci
                                 if (lp > 0)
                                 {
                                     UstawieniaGlobalne.ERPHelper.Klienci.Aktualizuj(lp, preKlient, false);
-                                    khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Zaktualizowano kontrahenta " + preKlient.Symbol + " " + preKlient.Nazwa, ERodzajInfo.sukces));
+                                    khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Zaktualizowano kontrahenta " + preKlient.Symbol + " " + preKlient.Nazwa, ERodzajInfo.Sukces));
                                 }
                                 else
                                 {
                                     lp = UstawieniaGlobalne.ERPHelper.Klienci.Dodaj(preKlient,false);
                                     if (lp > 0)
                                     {
-                                        khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano kontrahenta " + preKlient.Symbol + " " + preKlient.Nazwa, ERodzajInfo.sukces));
+                                        khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano kontrahenta " + preKlient.Symbol + " " + preKlient.Nazwa, ERodzajInfo.Sukces));
                                     }
                                     else
                                     {
-                                        khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Nie udało się dodać kontrahenta " + preKlient.Symbol + " " + preKlient.Nazwa, ERodzajInfo.blad));
+                                        khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Nie udało się dodać kontrahenta " + preKlient.Symbol + " " + preKlient.Nazwa, ERodzajInfo.Blad));
                                     }
                                 }
                                 GC.Collect();
@@ -214,7 +214,7 @@ namespace erpLinker.Kontrahenci
                             {
                                 // One bad customer is logged and the loop goes on with the rest.
                                 // Only failures outside the per-customer try stop the whole pass.
-                                khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas operacji na kontrahencie " + pageCustomers[j].Signature + " " + pageCustomers[j].Name + ": " + ex.Message, ERodzajInfo.blad));
+                                khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd podczas operacji na kontrahencie " + pageCustomers[j].Signature + " " + pageCustomers[j].Name + ": " + ex.Message, ERodzajInfo.Blad));
                             }
                             finally
                             {
@@ -241,7 +241,7 @@ namespace erpLinker.Kontrahenci
                 // that keeps failing is not picked again at once, because DataOstatniejOperacji
                 // was already set before the failure.
                 timer_Sekund = 59;
-                khSyncBgWorker.ReportProgress(100, new WiadomoscLoga("Błąd: " + ex.Message, ERodzajInfo.blad));
+                khSyncBgWorker.ReportProgress(100, new WiadomoscLoga("Błąd: " + ex.Message, ERodzajInfo.Blad));
             }
             finally
             {
@@ -293,7 +293,7 @@ namespace erpLinker.Kontrahenci
         private void khSyncBgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             progressBar.Value = 0;
-            FunkcjeUI.DodajLogListBox(listBoxLogi, new WiadomoscLoga("ZAKOŃCZONO", ERodzajInfo.info));
+            FunkcjeUI.DodajLogListBox(listBoxLogi, new WiadomoscLoga("ZAKOŃCZONO", ERodzajInfo.StartSynchro));
             // odświerzenie statusu
             this.listBoxKolejka.ItemsSource = null;
             this.listBoxKolejka.ItemsSource = PobierzStatusyDlaListBox();

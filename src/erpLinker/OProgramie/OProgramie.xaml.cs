@@ -7,7 +7,7 @@ using System.Diagnostics;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Navigation;
-using UstawieniaGlobalne;
+using static UstawieniaGlobalne;
 
 namespace erpLinker.OProgramie
 {

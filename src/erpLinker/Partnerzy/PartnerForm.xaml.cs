@@ -7,9 +7,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using SGT2_API.Model;
-using SGT2_API.Model.OneParameterEnums;
-using UstawieniaGlobalne;
+using static UstawieniaGlobalne;
 
 namespace erpLinker.Partnerzy
 {

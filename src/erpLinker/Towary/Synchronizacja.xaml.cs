@@ -163,7 +163,7 @@ namespace erpLinker.Towary
         /// </summary>
         public void prodSyncBgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Szukanie pierwszego partnera do synchronizacji...", ERodzajInfo.Info));
+            prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Szukanie pierwszego partnera do synchronizacji...", ERodzajInfo.Sync));
 
             // wylicz partnera do aktualizacji 
 
@@ -174,14 +174,14 @@ namespace erpLinker.Towary
                 synchronizowanyElement = WyliczPierwszyDoSynchronizacji();
                 if (synchronizowanyElement == null)
                 {
-                    prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Aktualnie brak elementow do synchronizacji. Następne sprawdzenie za 60 sekund.", ERodzajInfo.Wazna));
+                    prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Aktualnie brak elementow do synchronizacji. Następne sprawdzenie za 60 sekund.", ERodzajInfo.StartSynchro));
                     return;
                 }
                 else
                 {
                     // Progress -2 is a signal, not a percentage: ProgressChanged skips the bar for
                     // it and redraws the queue list so the spinner shows.
-                    prodSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Próba synchronizacji z " + synchronizowanyElement.PartnerUstawienia.KodPartnera, ERodzajInfo.Wazna));
+                    prodSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Próba synchronizacji z " + synchronizowanyElement.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
                 }
 
                 // The last operation time is set before any network call, so a failed attempt also
@@ -198,7 +198,7 @@ namespace erpLinker.Towary
                 };
                 try
                 {
-                    prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Pobieram informacje o pakiecie partnera", ERodzajInfo.Info));
+                    prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Pobieram informacje o pakiecie partnera", ERodzajInfo.Sync));
                     erpApiHelper = new ErpLinkersApiHelper(synchronizowanyElement.PartnerUstawienia.KodPartnera, null, null, UIManager.Ustawienia.ApiAddress, UIManager.Ustawienia.ApiProtocol);
                     erpApiHelper.PartnersManager.CheckPartner(partnerToken);
 
@@ -232,7 +232,7 @@ namespace erpLinker.Towary
                     // items.
                     Suma = listInfo.ListSize;
                     Idx = 0;
-                    prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Produktów do synchronizacji: " + listInfo.ListSize.ToString(), ERodzajInfo.Info));
+                    prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Produktów do synchronizacji: " + listInfo.ListSize.ToString(), ERodzajInfo.Sync));
 
                     // pobieraj produkty stronami
 
@@ -270,14 +270,14 @@ namespace erpLinker.Towary
                                     if (twId > 0)
                                     {
                                         UstawieniaGlobalne.ERPHelper.Towary.Aktualizuj(twId, tw);
-                                        prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Zaktualizowano produkt " + tw.Symbol + " " + tw.Nazwa, ERodzajInfo.Poprawa));
+                                        prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Zaktualizowano produkt " + tw.Symbol + " " + tw.Nazwa, ERodzajInfo.Sukces));
                                     }
                                     else
                                     {
                                         twId = UstawieniaGlobalne.ERPHelper.Towary.Dodaj(tw);
                                         if (twId > 0)
                                         {
-                                            prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano produkt " + tw.Symbol + " " + tw.Nazwa, ERodzajInfo.Poprawa));
+                                            prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano produkt " + tw.Symbol + " " + tw.Nazwa, ERodzajInfo.Sukces));
                                         }
                                         else
                                         {
@@ -379,7 +379,7 @@ namespace erpLinker.Towary
                                             synchronizowanyElement.PartnerUstawienia.KodPartnera,
                                             twStan);
 
-                                        prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano stany na magazyn \"" + synchronizowanyElement.PartnerUstawienia.SyncStanowMagazynSymbol + "\" przez dokument " + docInfo, ERodzajInfo.Poprawa));
+                                        prodSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano stany na magazyn \"" + synchronizowanyElement.PartnerUstawienia.SyncStanowMagazynSymbol + "\" przez dokument " + docInfo, ERodzajInfo.Sukces));
                                     }
                                     catch (Exception ex)
                                     {
@@ -476,7 +476,7 @@ namespace erpLinker.Towary
         {
 
             productsProgressBar.Value = 0;
-            FunkcjeUI.DodajLogListBox(listBoxLogi, new WiadomoscLoga("ZAKOŃCZONO", ERodzajInfo.Wazna));
+            FunkcjeUI.DodajLogListBox(listBoxLogi, new WiadomoscLoga("ZAKOŃCZONO", ERodzajInfo.StartSynchro));
 
             listBoxKolejka.ItemsSource = null;
             listBoxKolejka.ItemsSource = PobierzStatusyDlaListBox();
@@ -777,9 +777,9 @@ namespace erpLinker.Towary
             else if (product.Type == 8)
                 tw.Rodzaj = PreTowar.ERodzajTowaru.KosztDodatkowy;
 
-            // When goods are matched by GT, the supplier symbol takes the partner's Reference,
+            // When goods are matched by the supplier's index, the supplier symbol takes the partner's Reference,
             // overwriting SupplierReference.
-            if (rozpoznawanieTowarowWg == ERozpoznajTowarWg.GT)
+            if (rozpoznawanieTowarowWg == ERozpoznajTowarWg.IndeksKontrahenta)
             {
                 tw.SymbolDostawcy = product.Reference;
             }

@@ -5,9 +5,9 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using velviRel.Towary;
+using erpLinker.Towary;
 
-namespace velviRel.Command
+namespace erpLinker.Command
 {
     public class ShowMessageCommand : ICommand
     {

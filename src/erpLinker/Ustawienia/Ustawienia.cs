@@ -13,7 +13,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Text.RegularExpressions;
 
-namespace velviRel.Ustawienia
+namespace erpLinker.Ustawienia
 {
     /// <summary>
     /// Interaction logic for Ustawienia.xaml
