@@ -43,10 +43,8 @@ namespace erpLinker
             // Inputs of 7 characters or fewer come back unchanged apart from space removal.
             if (url.Length > 7)
             {
-                // The scheme test and the prefix use inputUrl, not the space-stripped url, so
-                // spaces from the input return in the result when a scheme is added.
-                if (!inputUrl.Substring(0, 7).ToLower().Contains("http://") && !inputUrl.Substring(0, 8).ToLower().Contains("https://"))
-                    url = "http://" + inputUrl;
+                if (!url.Substring(0, 7).ToLower().Contains("http://") && !url.Substring(0, 8).ToLower().Contains("https://"))
+                    url = "http://" + url;
 
                 if (url.EndsWith("/"))
                     url = url.Substring(0, url.Length - 1);
@@ -65,7 +63,7 @@ namespace erpLinker
                 url = url.Substring(0, url.Length - 1);
 
             url = url.Replace(" ", "").Replace("https://", "").Replace("http://", "")
-                                    .Replace("www.", "").Replace("/api/", "").Replace("/api/", "").Replace("/", "_")
+                                    .Replace("www.", "").Replace("/api/", "").Replace("/api", "").Replace("/", "_")
                                     .Replace("\\", "_").Replace(",", "_").Replace(".", "_").Replace("-", "_");
 
             return url;

@@ -5,8 +5,7 @@ namespace erpLinker
     public static class ListaDostosowywacza
     {
         /// <summary>
-        /// The lists are static and each call appends again, so a second call returns every name
-        /// twice.
+        /// Each call builds its list anew, so every call returns each name once.
         /// </summary>
         static List<string> ListaNazw = new List<string>();
         static List<string> ListaNazwPomijanych = new List<string>();
@@ -15,6 +14,7 @@ namespace erpLinker
         /// </summary>
         public static List<string> PobierzListe()
         {
+            ListaNazw = new List<string>();
             ListaNazw.Add("eLinker.exe");
             ListaNazw.Add("eLinker.exe.CodeAnalysisLog.xml");
             ListaNazw.Add("eLinker.exe.config");
@@ -43,10 +43,11 @@ namespace erpLinker
         }
 
         /// <summary>
-        /// Names whose errors are to be ignored; this list also grows on every call.
+        /// Names whose errors are to be ignored.
         /// </summary>
         public static List<string> PobierzListePomijajBlad()
         {
+            ListaNazwPomijanych = new List<string>();
             ListaNazwPomijanych.Add("d3dcompiler_47.dll");
             ListaNazwPomijanych.Add("d3dcompiler_43.dll");
             return ListaNazwPomijanych;

@@ -746,19 +746,19 @@ namespace erpLinker.Dokumenty
             }
             else
             {
-                WskazowkiPomoc.PobierzPomoc(textBlockPomocy, "Towary_Synchronizacja");
+                WskazowkiPomoc.PobierzPomoc(textBlockPomocy, "Dokumenty_Synchronizacja");
             }
         }
 
         private void labelWyslijSugestie_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            ZglosSugestieWindow zgl = new ZglosSugestieWindow(UstawieniaGlobalne.ERPHelper.NipPodmiotu(), "Produkty");
+            ZglosSugestieWindow zgl = new ZglosSugestieWindow(UstawieniaGlobalne.ERPHelper.NipPodmiotu(), "Dokumenty");
             zgl.ShowDialog();
         }
 
         private void labelZglosBlad_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            ZglosBladWindow zgl = new ZglosBladWindow(UstawieniaGlobalne.ERPHelper.NipPodmiotu(), "Produkty");
+            ZglosBladWindow zgl = new ZglosBladWindow(UstawieniaGlobalne.ERPHelper.NipPodmiotu(), "Dokumenty");
             zgl.ShowDialog();
         }
 

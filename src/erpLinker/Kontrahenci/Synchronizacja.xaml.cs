@@ -337,7 +337,7 @@ namespace erpLinker.Kontrahenci
         }
         private void labelZglosBlad_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            ZglosBladWindow w = new ZglosBladWindow(UstawieniaGlobalne.ERPHelper.NipPodmiotu(), "Kontrahneci");
+            ZglosBladWindow w = new ZglosBladWindow(UstawieniaGlobalne.ERPHelper.NipPodmiotu(), "Kontrahenci");
             w.ShowDialog();
         }
 
@@ -505,23 +505,22 @@ namespace erpLinker.Kontrahenci
                     Wojewodztwo = customer.Address_CorrespProvince,
                 };
             }
-            // This block tests the delivery fields, but it fills AdresKoresp from the
-            // correspondence fields.
+            // The delivery address follows the same rule, from the delivery fields.
             if (!string.IsNullOrWhiteSpace(customer.Address_DeliveryName) ||
                 !string.IsNullOrWhiteSpace(customer.Address_DeliveryStreet) ||
                 !string.IsNullOrWhiteSpace(customer.Address_DeliveryCity)
                 )
             {
-                ret.AdresKoresp = new PreAdres
+                ret.AdresDostawy = new PreAdres
                 {
-                    Kod = customer.Address_CorrespPostCode,
-                    Miasto = customer.Address_CorrespCity,
-                    Nazwa = customer.Address_CorrespName,
-                    NrDomu = customer.Address_CorrespHouseNumber,
-                    NrLokalu = customer.Address_CorrespApartmentNumber,
-                    Panstwo = customer.Address_CorrespCountry,
-                    Ulica = customer.Address_CorrespStreet,
-                    Wojewodztwo = customer.Address_CorrespProvince,
+                    Kod = customer.Address_DeliveryPostCode,
+                    Miasto = customer.Address_DeliveryCity,
+                    Nazwa = customer.Address_DeliveryName,
+                    NrDomu = customer.Address_DeliveryHouseNumber,
+                    NrLokalu = customer.Address_DeliveryApartmentNumber,
+                    Panstwo = customer.Address_DeliveryCountry,
+                    Ulica = customer.Address_DeliveryStreet,
+                    Wojewodztwo = customer.Address_DeliveryProvince,
                 };
             }
             #endregion

@@ -312,9 +312,9 @@ namespace erpLinker.Towary
 
                                     if (synchronizowanyElement.PartnerUstawienia.SyncStanow)
                                     {
-                                        // The check is on MagazynSymbol, while the warehouse below
-                                        // is looked up by SyncStanowMagazynSymbol.
-                                        if (!string.IsNullOrWhiteSpace(synchronizowanyElement.PartnerUstawienia.MagazynSymbol))
+                                        // Stock rows are kept only when the partner has a stock
+                                        // warehouse, which the PW below goes to.
+                                        if (!string.IsNullOrWhiteSpace(synchronizowanyElement.PartnerUstawienia.SyncStanowMagazynSymbol))
                                         {
                                             if (twId > 0)
                                             {
