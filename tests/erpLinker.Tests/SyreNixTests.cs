@@ -35,7 +35,10 @@ namespace erpLinker.Tests
 
             Assert.Equal(new[] { "ab", "b" }, wynik);
         }
+    }
 
+    public class ListaDostosowywaczaTests
+    {
         [Fact]
         public void ListaDostosowywacza_podaje_kazda_nazwe_raz_przy_kazdym_wywolaniu()
         {
