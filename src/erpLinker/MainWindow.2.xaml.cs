@@ -62,6 +62,7 @@ namespace erpLinker
             Partnerzy_Lista.SynchroKontrahentowWindow = Kontrahenci_Synchronizacja;
             Partnerzy_Lista.SynchroDokumentowWindow = Dokumenty_Synchronizacja;
             Ustawienia_Ustawienia.SynchroZamowieniaWindow = new Zamowienia.Synchronizacja();
+            Ustawienia_Ustawienia.SynchroTowaryWindow = Towary_Synchronizacja;
 
             taskBarIcon = (Hardcodet.Wpf.TaskbarNotification.TaskbarIcon)FindResource("NotifyIcon");
         }

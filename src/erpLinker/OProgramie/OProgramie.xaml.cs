@@ -16,6 +16,7 @@ namespace erpLinker.OProgramie
         public OProgramie()
         {
             InitializeComponent();
+            WskazowkiPomoc.PobierzPomoc(textBlockPomocy);
         }
         private void labelWyslijSugestie_MouseUp(object sender, MouseButtonEventArgs e)
         {

@@ -392,10 +392,8 @@ namespace erpLinker.Partnerzy
                 var magazyn = MagazynyList.FirstOrDefault(x => x.Symbol == wybranyPartnerUstawienia.MagazynSymbol);
                 comboBoxSyncDokumentowMagazyn.SelectedItem = magazyn ?? MagazynyList.FirstOrDefault();
 
-                // The first category in list order wins, whether it matches the stored name or is
-                // named "Brak". A "Brak" placed earlier beats the stored category.
-                var kategoria = KategorieList.FirstOrDefault(x => x.Nazwa == wybranyPartnerUstawienia.Kategoria || x.Nazwa == "Brak");
-                comboBoxSyncDokumentowKategoria.SelectedItem = kategoria;
+                var kategoria = KategorieList.FirstOrDefault(x => x.Nazwa == wybranyPartnerUstawienia.Kategoria);
+                comboBoxSyncDokumentowKategoria.SelectedItem = kategoria ?? KategorieList.FirstOrDefault(x => x.Nazwa == "Brak");
 
                 comboBoxSyncDokumentowRozpoznajTwWg.SelectedItem = SGTHelper.RozpoznawanieTowarow.PobierzListe().FirstOrDefault(x => x.RozpoznawanieWg == wybranyPartnerUstawienia.Dokumenty_RozpoznawanieProduktow);
                 comboBoxSyncDokumentowGdyNieZnalezionoProduktu.SelectedItem = SGTHelper.GdyNieZnalezionoTw.PobierzListe().FirstOrDefault(x => x.GdyNieMaTw == wybranyPartnerUstawienia.Dokumenty_GdyNieZnalezionoTw);

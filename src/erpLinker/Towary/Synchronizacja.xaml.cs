@@ -20,7 +20,7 @@ namespace erpLinker.Towary
         /// by WyliczPierwszyDoSynchronizacji, so partners are served one after another across timer
         /// ticks.
         /// </summary>
-        private BackgroundWorker prodSyncBgWorker = new BackgroundWorker();
+        public BackgroundWorker prodSyncBgWorker = new BackgroundWorker();
         /// <summary>
         /// Seconds counted since the last check; Timer_Elapsed starts the worker when this reaches
         /// 60. Writing 59 after a run makes the next tick start the next check about one second

@@ -2,9 +2,9 @@
  * Loads the automatic sync intervals from application settings into the text boxes, runs one
  * static one-second timer per sync direction, and on save writes the boxes back to settings and
  * restarts the timers. ZaladujTimery must run after every settings change, because it resets each
- * seconds counter and enables only timers whose interval is above zero. Each order tick handler
- * counts seconds off the UI thread and, through the Dispatcher, starts a sync on
- * SynchroZamowieniaWindow, shows a waiting message, or updates a countdown label.
+ * seconds counter and enables only timers whose interval is above zero. Each order and product
+ * tick handler counts seconds off the UI thread and, through the Dispatcher, starts a sync on
+ * SynchroZamowieniaWindow or SynchroTowaryWindow, shows a waiting message, or updates a countdown label.
  */
 using System;
 using System.Timers;
@@ -54,6 +54,7 @@ namespace erpLinker.Ustawienia
             timerSyncTowarySklepNexo.Elapsed += timerSyncTowarySklepNexo_Elapsed;
 
             LadujUstawienia();
+            WskazowkiPomoc.PobierzPomoc(textBlockPomocy);
         }
 
         public void LadujUstawienia()
@@ -186,7 +187,25 @@ namespace erpLinker.Ustawienia
 		
 		private void timerSyncTowarySklepNexo_Elapsed(object sender, ElapsedEventArgs e)
         {
-            
+            int czasAutoSek = Properties.Settings.Default.auto_sync_tw_sklepNexo * 60;
+            if (SynchroTowaryWindow != null && czasAutoSek <= timerSyncTowarySklepNexo_Sekund && czasAutoSek != 0 && !SynchroTowaryWindow.prodSyncBgWorker.IsBusy)
+            {
+                timerSyncTowarySklepNexo_Sekund = 0;
+                this.Dispatcher.BeginInvoke(new Action(() => SynchroTowaryWindow.AktualizujKolejke()));
+            }
+            else if (SynchroTowaryWindow != null && SynchroTowaryWindow.prodSyncBgWorker.IsBusy)
+            {
+                this.Dispatcher.BeginInvoke(new Action(() => labelPozostaloTwSklepNexo.Content = "(oczekiwanie na zakończenie operacji)"));
+            }
+            else
+            {
+                timerSyncTowarySklepNexo_Sekund++;
+
+                TimeSpan time = TimeSpan.FromSeconds(czasAutoSek - timerSyncTowarySklepNexo_Sekund);
+                string str = string.Format("{0:D1}d {1:D2}g {2:D2}m {3:D2}s", time.Days, time.Hours, time.Minutes, time.Seconds);
+
+                this.Dispatcher.BeginInvoke(new Action(() => labelPozostaloTwSklepNexo.Content = "(do następnej pozostało: " + str + ")"));
+            }
         }
 
         /// <summary>
