@@ -113,8 +113,9 @@ public static class ApiZenrilor
     public static bool WyslijSugestie(string tresc, string wersja, string rodzaj, string erp, string partner, string nip = "", string email = "", string telefon = "",
         string kategoria = "")
     {
-        string dane = "z=1&msg="+tresc+"&v="+wersja+"&r="+rodzaj+"&p="+partner+"&e="+erp+"&n="+FormatujNip(nip)+"&em="+email+
-            "&tel="+telefon+"&kat="+kategoria;
+        string dane = "z=1&msg="+Uri.EscapeDataString(tresc)+"&v="+Uri.EscapeDataString(wersja)+"&r="+Uri.EscapeDataString(rodzaj)+"&p="+Uri.EscapeDataString(partner)+
+            "&e="+Uri.EscapeDataString(erp)+"&n="+Uri.EscapeDataString(FormatujNip(nip))+"&em="+Uri.EscapeDataString(email)+
+            "&tel="+Uri.EscapeDataString(telefon)+"&kat="+Uri.EscapeDataString(kategoria);
         var request = (HttpWebRequest)WebRequest.Create("http://api.vendor.example/wsErpLinker.php?"+dane);
 
         using (var response = (HttpWebResponse)request.GetResponse())
@@ -169,10 +170,12 @@ public static class ApiZenrilor
     {
         try
         {
-            string dane = "l=1&d=" + www + "&n=" + nip + "&d=" + www + "&op=" + operacja + "&msg=" + tresc + 
-                "&v=1.0.0&r=STD&s=presta&e=gt";
+            string dane = "l=1&d=" + Uri.EscapeDataString(www) + "&n=" + Uri.EscapeDataString(nip) + "&d=" + Uri.EscapeDataString(www) + "&op=" + Uri.EscapeDataString(operacja) +
+                "&msg=" + Uri.EscapeDataString(tresc) + "&v=1.0.0&r=STD&s=presta&e=gt";
             var request = (HttpWebRequest)WebRequest.Create("http://api.vendor.example/wsEL.php?" + dane);
-            await request.GetResponseAsync();
+            using (await request.GetResponseAsync())
+            {
+            }
         }
         catch(Exception)
         {

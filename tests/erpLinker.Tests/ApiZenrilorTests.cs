@@ -69,12 +69,15 @@ namespace erpLinker.Tests
         public void WyslijSugestie_przyjeta_daje_true_a_pusta_false()
         {
             Assert.True(ApiZenrilor.WyslijSugestie("Dodajcie eksport", "STD", "Sugestia", "GT (klient)", "erpLinker", "PL 521-300-00-01", "jan@example.pl", "", "Inne"));
+            Assert.True(ApiZenrilor.WyslijSugestie("Rabat 5+3 & gratis #2\nDzięki", "STD", "Sugestia", "GT (klient)", "erpLinker", "", "a+b@example.pl"));
             Assert.False(ApiZenrilor.WyslijSugestie("", "STD", "Błąd", "GT (klient)", "erpLinker"));
 
             string zgloszenia = Plik("Zgloszenia.txt");
             Assert.Contains("msg=Dodajcie eksport", zgloszenia);
             Assert.Contains("n=5213000001", zgloszenia);
-            Assert.Single(zgloszenia.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+            Assert.Contains("msg=Rabat 5+3 & gratis #2|nDzięki\tv=STD", zgloszenia);
+            Assert.Contains("em=a+b@example.pl", zgloszenia);
+            Assert.Equal(2, zgloszenia.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Length);
         }
 
         [Fact]
@@ -123,17 +126,24 @@ namespace erpLinker.Tests
         }
 
         [Fact]
-        public void WyslijLog_dochodzi_do_serwera()
+        public void WyslijLog_dochodzi_do_serwera_za_kazdym_razem()
         {
-            ApiZenrilor.WyslijLog("5213000001", "shop.pl", "Start", "Uruchomiono");
-
-            for (int i = 0; i < 100 && Plik("Logi.txt") == ""; i++)
+            // Each call must release its connection, or the third one waits for a free one.
+            string[] tresci = { "Uruchomiono", "Błąd: 5+3 & brak #2\nkoniec", "Zatrzymano" };
+            for (int n = 0; n < tresci.Length; n++)
             {
-                Thread.Sleep(50);
+                ApiZenrilor.WyslijLog("5213000001", "shop.pl", "Start", tresci[n]);
+                for (int i = 0; i < 100 && Plik("Logi.txt").Split('\n').Length < n + 2; i++)
+                {
+                    Thread.Sleep(50);
+                }
             }
+
             string logi = Plik("Logi.txt");
             Assert.Contains("op=Start", logi);
             Assert.Contains("msg=Uruchomiono", logi);
+            Assert.Contains("msg=Błąd: 5+3 & brak #2|nkoniec\tv=1.0.0", logi);
+            Assert.Contains("msg=Zatrzymano", logi);
         }
     }
 }
