@@ -97,16 +97,16 @@ namespace erpLinker
 
                 if (UIManager.Ustawienia.Window_posX >= 0)
                 {
-                    // The saved position is applied only if it lies within the bounds of the
-                    // screen under the window's handle. This keeps the window from opening
-                    // off-screen after a monitor is removed or rearranged.
-                    if (UIManager.Ustawienia.Window_posX <= System.Windows.Forms.Screen.FromHandle(new System.Windows.Interop.WindowInteropHelper(this).Handle).Bounds.Width)
+                    // The saved position is applied only if it lies within the bounds of all
+                    // screens together. This keeps the window from opening off-screen after a
+                    // monitor is removed or rearranged.
+                    if (UIManager.Ustawienia.Window_posX <= System.Windows.Forms.SystemInformation.VirtualScreen.Right)
                         this.Left = UIManager.Ustawienia.Window_posX;
                 }
 
                 if (UIManager.Ustawienia.Window_posY >= 0)
                 {
-                    if (UIManager.Ustawienia.Window_posY <= System.Windows.Forms.Screen.FromHandle(new System.Windows.Interop.WindowInteropHelper(this).Handle).Bounds.Height)
+                    if (UIManager.Ustawienia.Window_posY <= System.Windows.Forms.SystemInformation.VirtualScreen.Bottom)
                         this.Top = UIManager.Ustawienia.Window_posY;
                 }
 
@@ -220,25 +220,15 @@ namespace erpLinker
 
                     try
                     {
-                        // Versions are compared by removing the dots and reading the result as one
-                        // integer. Values under 1000 are multiplied by 10, so "1.0.0" becomes 100
-                        // and then 1000, and "1.2.3" becomes 123 and then 1230.
-                        int wersjaZainstalowanaInt = int.Parse("1.0.0".Replace(".", ""));
+                        // Versions are compared part by part, missing parts counting as 0, so
+                        // "1.0" equals "1.0.0" and "1.10.0" is newer than "1.9.0".
+                        Version wersjaZainstalowana = new Version(string.Join(".", ("1.0.0" + ".0.0.0").Split('.').Take(4)));
                         // Any parse failure is swallowed by the inner catch. The latest version
                         // text is still shown, just without a colour.
-                        if (wersjaZainstalowanaInt < 1000)
-                        {
-                            wersjaZainstalowanaInt *= 10;
-                        }
-
-                        int wersjaNajnowszaInt = int.Parse(wyniki[0].Replace(".", ""));
-                        if (wersjaNajnowszaInt < 1000)
-                        {
-                            wersjaNajnowszaInt *= 10;
-                        }
+                        Version wersjaNajnowsza = new Version(string.Join(".", (wyniki[0] + ".0.0.0").Split('.').Take(4)));
 
                         // A akwualna wersja jest najnowsza, to ok
-                        if (wersjaNajnowszaInt == wersjaZainstalowanaInt)
+                        if (wersjaNajnowsza == wersjaZainstalowana)
                         {
                             textBoxWersjaNajnowszaWartosc.Foreground = UstawieniaGlobalne.KolorSukces;
                         }
@@ -246,7 +236,7 @@ namespace erpLinker
                         else
                         {
                             // Jeżeli zainstalowana wersja jest starsza
-                            if (wersjaZainstalowanaInt < wersjaNajnowszaInt)
+                            if (wersjaZainstalowana < wersjaNajnowsza)
                             {
                                 labelWersjaZainstalowana.Foreground = UstawieniaGlobalne.KolorBledu;
                                 textBoxWersjaNajnowszaWartosc.Foreground = UstawieniaGlobalne.KolorOstrzezenia;
@@ -371,8 +361,8 @@ namespace erpLinker
                 labelSqlStatus.Content = "Niepołączony";
                 ZmienExpanderNaCzerwono(groupBoxPolaczenieZBaza);
                 // Clearing the builder means that a later call to ZaladujLoginyPodmiotu, before
-                // the next successful test, throws inside its own try. The error is swallowed
-                // there, so the operator list is left unchanged.
+                // the next successful test, throws inside its own try. The error is shown there
+                // and the operator list is emptied.
                 serverConnBuilder = null;
                 MessageBox.Show(exc.Message, "Nie można połączyć", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
@@ -630,8 +620,11 @@ namespace erpLinker
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception exc)
                 {
+                    userzy = new List<SGTHelper.InsUzytkownik>();
+                    comboBoxOperatorErp.ItemsSource = userzy;
+                    MessageBox.Show("Błąd podczas wczytywania operatorów podmiotu " + podmiot + ":\n\n" + exc.Message);
                 }
                 finally
                 {

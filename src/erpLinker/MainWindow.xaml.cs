@@ -20,8 +20,8 @@ namespace erpLinker
 		private void Application_Startup(object sender, StartupEventArgs e)
 		{
 			Hardcodet.Wpf.TaskbarNotification.TaskbarIcon tbi = (Hardcodet.Wpf.TaskbarNotification.TaskbarIcon)this.FindResource("NotifyIcon");
-			// The icon path is relative, so it resolves against the process's current directory.
-			tbi.Icon = new System.Drawing.Icon("Resources/taskbar_client.ico");
+			// The icon is read beside the program, whatever folder it was started from.
+			tbi.Icon = new System.Drawing.Icon(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Resources/taskbar_client.ico"));
 
 			// Ekran powitalny.
 			LoadingWindow splash = new LoadingWindow();

@@ -182,12 +182,14 @@ namespace erpLinker
 			animation2.From = (Color)ColorConverter.ConvertFromString("#FFE0EA12");
 			animation2.To = (Color)ColorConverter.ConvertFromString("#00ffea00");
 			animation2.Duration = TimeSpan.FromMilliseconds(300);
+			// Starts when the fade-in ends and is composed over it, so the fade-in is not replaced.
+			animation2.BeginTime = TimeSpan.FromMilliseconds(300);
 
 			Storyboard storyboard2 = new Storyboard();
 			storyboard2.Children.Add(animation2);
 			Storyboard.SetTarget(animation2, tb);
 			Storyboard.SetTargetProperty(animation2, new PropertyPath("(TextBlock.Background).(SolidColorBrush.Color)"));
-			storyboard2.Begin();
+			storyboard2.Begin(tb, HandoffBehavior.Compose);
 		}
 	}
 }
