@@ -48,21 +48,21 @@ namespace erpLinker.WskazowkiPomocNs
         {
             Wypelnij(tb, "Synchronizacja produktów",
                 "Co minutę program sprawdza kolejkę i synchronizuje jednego partnera, któremu minął interwał: pobiera jego produkty, dodaje lub aktualizuje towary w Subiekcie, a gdy jest to włączone, pobiera zdjęcia.",
-                "Stany są zapisywane jednym dokumentem PW na magazynie partnera, który nie może zawierać innych dokumentów. Wstrzymaj wszystkie przerywa bieżącą synchronizację.");
+                "Stany są zapisywane jednym dokumentem PW na magazynie partnera, który nie może zawierać innych dokumentów. Wstrzymaj wszystkie przerywa bieżącą synchronizację i wstrzymuje następne do zapisania ustawień partnera lub ponownego uruchomienia Sfery.");
         }
 
         public static void Pobierz_DomyslnaKontrahenci(TextBlock tb)
         {
             Wypelnij(tb, "Synchronizacja kontrahentów",
                 "Co minutę program sprawdza kolejkę i synchronizuje jednego partnera, któremu minął interwał: pobiera kontrahentów z jego serwisu i dodaje ich do Subiekta lub aktualizuje.",
-                "Kontrahenci są rozpoznawani po adresie e-mail lub po NIP-ie, zgodnie z ustawieniem partnera. Wstrzymaj wszystkie przerywa bieżącą synchronizację.");
+                "Kontrahenci są rozpoznawani po adresie e-mail lub po NIP-ie, zgodnie z ustawieniem partnera. Wstrzymaj wszystkie przerywa bieżącą synchronizację i wstrzymuje następne do zapisania ustawień partnera lub ponownego uruchomienia Sfery.");
         }
 
         public static void Pobierz_DomyslnaDokumenty(TextBlock tb)
         {
             Wypelnij(tb, "Synchronizacja dokumentów",
                 "Co minutę program sprawdza kolejkę i dla jednego dostawcy pobiera nowe faktury do Subiekta, wysyła do serwisu zamówienia ZD, a gdy podmiot obsługuje flagi, uaktualnia flagi wysłanych ZD.",
-                "Błędy poszczególnych dokumentów są pokazywane w logu. Wstrzymaj wszystkie przerywa bieżącą synchronizację.");
+                "Błędy poszczególnych dokumentów są pokazywane w logu. Wstrzymaj wszystkie przerywa bieżącą synchronizację i wstrzymuje następne do zapisania ustawień partnera lub ponownego uruchomienia Sfery.");
         }
 
         public static void Pobierz_Domyslna(TextBlock tb)

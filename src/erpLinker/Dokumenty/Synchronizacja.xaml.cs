@@ -61,7 +61,9 @@ namespace erpLinker.Dokumenty
                 docsSyncBgWorker.CancelAsync();
             }
 
-            UstawieniaGlobalne.KolejkaDokumenty = new List<SyncElementKolejki>();
+            // The new queue is filled aside and then published whole, so the worker never sees it
+            // half filled.
+            List<SyncElementKolejki> kolejka = new List<SyncElementKolejki>();
 
             try
             {
@@ -69,7 +71,7 @@ namespace erpLinker.Dokumenty
                 foreach (PartnerUstawienia p in UIManager.Ustawienia.Partnerzy.Where(x => x.SyncDokumentow == true).ToList())
                 {
                     // tworzymy obiekt w kolejce
-                    UstawieniaGlobalne.KolejkaDokumenty.Add(new SyncElementKolejki
+                    kolejka.Add(new SyncElementKolejki
                     {
                         CzyBylBladPolaczeniaAPI = false,
                         CzyPracuje = false,
@@ -78,6 +80,7 @@ namespace erpLinker.Dokumenty
                         PartnerUstawienia = p
                     });
                 }
+                UstawieniaGlobalne.KolejkaDokumenty = kolejka;
 
                 // The ERP helper components report progress through this same worker, so their
                 // progress reaches ProgressChanged.
@@ -86,6 +89,8 @@ namespace erpLinker.Dokumenty
                 UstawieniaGlobalne.ERPHelper.Towary.Worker = docsSyncBgWorker;
                 // Contractors are not created automatically during document import.
                 UstawieniaGlobalne.ERPHelper.Ustawienia.Kontrahenci_DodawajAutomatycznie = false;
+                // Resumes the checks after "Wstrzymaj wszystkie".
+                timer.Start();
 
                 if (!docsSyncBgWorker.IsBusy)
                 {
@@ -97,7 +102,10 @@ namespace erpLinker.Dokumenty
                 listBoxKolejka.ItemsSource = PobierzStatusyDlaListBox();
 
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                FunkcjeUI.DodajLogListBox(listBoxLogi, new WiadomoscLoga("Błąd podczas aktualizacji kolejki: " + ex.Message, ERodzajInfo.Blad));
+            }
         }
         #endregion
 
@@ -350,12 +358,13 @@ namespace erpLinker.Dokumenty
                         this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano dokument " + result.Value, ERodzajInfo.Sukces));
                         try
                         {
-                            // A failure to mark the invoice as received on the service is ignored.
+                            // A failure to mark the invoice as received on the service is logged.
                             // The local document was already created at this point.
                             apiHelper.DocumentsManager.SetReceived(listDostaw[i].Id);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Nie udało się oznaczyć dokumentu " + listDostaw[i].Number + " jako odebranego w serwisie, zostanie pobrany ponownie: " + ex.Message, ERodzajInfo.Blad));
                         }
 
                         #region Okreslenie Flagi
@@ -764,6 +773,8 @@ namespace erpLinker.Dokumenty
 
         private void buttonWstrzymajWszystkie_Click(object sender, RoutedEventArgs e)
         {
+            // The timer stays stopped until AktualizujKolejke, so no pass starts meanwhile.
+            this.timer.Stop();
             this.docsSyncBgWorker.CancelAsync();
         }
 

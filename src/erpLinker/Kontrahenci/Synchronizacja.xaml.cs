@@ -50,14 +50,15 @@ namespace erpLinker.Kontrahenci
             }
 
             // The queue is replaced with a fresh list, so every partner comes back as never
-            // synchronized and is taken again in the order it was added.
-            UstawieniaGlobalne.KolejkaKontrahenci = new List<SyncElementKolejki>();
+            // synchronized and is taken again in the order it was added. The list is filled aside
+            // and then published whole, so the worker never sees it half filled.
+            List<SyncElementKolejki> kolejka = new List<SyncElementKolejki>();
             try
             {
                 // dodanie elementow do kolejki
                 foreach (PartnerUstawienia p in UIManager.Ustawienia.Partnerzy.Where(x => x.SyncKontrahentow).ToList())
                 {
-                    UstawieniaGlobalne.KolejkaKontrahenci.Add(new SyncElementKolejki()
+                    kolejka.Add(new SyncElementKolejki()
                     {
                         CzyBylBladPolaczeniaAPI = false,
                         CzyPracuje = false,
@@ -66,9 +67,12 @@ namespace erpLinker.Kontrahenci
                         PartnerUstawienia = p
                     });
                 }
+                UstawieniaGlobalne.KolejkaKontrahenci = kolejka;
                 // The ERP helper is given this worker, which ties its own work to this control's
                 // cancellation and progress.
                 UstawieniaGlobalne.ERPHelper.Klienci.Worker = khSyncBgWorker;
+                // Resumes the checks after "Wstrzymaj wszystkie".
+                timer.Start();
                 if (!khSyncBgWorker.IsBusy)
                 {
                     khSyncBgWorker.RunWorkerAsync();
@@ -77,7 +81,10 @@ namespace erpLinker.Kontrahenci
                 this.listBoxKolejka.ItemsSource = null;
                 this.listBoxKolejka.ItemsSource = PobierzStatusyDlaListBox();
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                FunkcjeUI.DodajLogListBox(this.listBoxLogi, new WiadomoscLoga("Błąd podczas aktualizacji kolejki: " + ex.Message, ERodzajInfo.Blad));
+            }
         }
 
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
@@ -343,6 +350,8 @@ namespace erpLinker.Kontrahenci
 
         private void buttonWstrzymajWszystkie_Click(object sender, RoutedEventArgs e)
         {
+            // The timer stays stopped until AktualizujKolejke, so no pass starts meanwhile.
+            timer.Stop();
             khSyncBgWorker.CancelAsync();
         }
         #region Metody
@@ -419,7 +428,7 @@ namespace erpLinker.Kontrahenci
                 PrzelewemDomyslnie = customer.PaidByBankTransferDefault,
                 RabatNazwa = customer.DiscountName,
                 RachunekNumer = customer.BankAccountNumber,
-                RachunekBank = customer.BankAccountNumber,
+                RachunekBank = customer.BankName,
                 REGON = customer.REGON,
                 Symbol = customer.Signature,
                 Telefon = customer.Phone,

@@ -148,12 +148,12 @@ namespace erpLinker.Partnerzy
             {
                 viewBoxLoadingData.Visibility = Visibility.Visible;
 
-                // A selection made while a fetch is still running starts no second fetch. The
-                // running fetch reads wybranyPartnerUstawienia only when it builds its request.
+                // A selection made while a fetch is still running starts no second fetch now;
+                // RunWorkerCompleted sees the fetched partner is no longer selected and fetches again.
                 if (getPackageFromApiBgWorker.IsBusy == false)
                 {
                     buttonZapisz.IsEnabled = false;
-                    getPackageFromApiBgWorker.RunWorkerAsync();
+                    getPackageFromApiBgWorker.RunWorkerAsync(wybranyPartnerUstawienia);
                 }
             }
         }
@@ -170,6 +170,7 @@ namespace erpLinker.Partnerzy
             // are written into the combos.
             ladowanieUstawien = true;
             komunikatBgWorkera = null;
+            e.Result = e.Argument;
 
             try
             {
@@ -231,6 +232,11 @@ namespace erpLinker.Partnerzy
             }
 
             ladowanieUstawien = false;
+
+            if (e.Result != wybranyPartnerUstawienia)
+            {
+                listBoxPartnerzy_SelectionChanged(null, null);
+            }
         }
 
         private void WczytajUstawieniaKontrahentow()
@@ -344,11 +350,15 @@ namespace erpLinker.Partnerzy
                     }
 
                     // The stock warehouse is preselected only when no other partner already uses
-                    // it. Symbols are compared case-insensitively. Otherwise the combo keeps
-                    // whatever it had.
+                    // it. Symbols are compared case-insensitively. Otherwise the combo is cleared,
+                    // so the previous partner's warehouse is not saved for this one.
                     if (magazyn != null && UIManager.Ustawienia.Partnerzy.FirstOrDefault(x => x.SyncStanowMagazynSymbol.ToLower() == magazyn.Symbol.ToLower() && x.KodPartnera != wybranyPartnerUstawienia.KodPartnera) == null)
                     {
                         comboBoxSyncStanowMagazyn.SelectedItem = magazyn;
+                    }
+                    else
+                    {
+                        comboBoxSyncStanowMagazyn.SelectedItem = null;
                     }
                 }
                 else
@@ -594,10 +604,9 @@ namespace erpLinker.Partnerzy
             {
                 try
                 {
-                    // Duplicate check: stored codes are trimmed and lower-cased, and the new code
-                    // has all spaces removed and is lower-cased. "AB C" therefore matches a stored
-                    // "abc".
-                    if (UIManager.Ustawienia.Partnerzy.Any(x => x.KodPartnera.ToLower().Trim() == dodajPartneraForm.textBoxKodPartnera.Text.Replace(" ", "").ToLower()))
+                    // Duplicate check: both codes have all spaces removed and are lower-cased. "AB C"
+                    // therefore matches a stored "abc", and "A B" a stored "A B".
+                    if (UIManager.Ustawienia.Partnerzy.Any(x => x.KodPartnera.Replace(" ", "").ToLower() == dodajPartneraForm.textBoxKodPartnera.Text.Replace(" ", "").ToLower()))
                     {
                         throw new Exception("Partner o tym kodzie jest już dodany");
                     }
@@ -690,7 +699,7 @@ namespace erpLinker.Partnerzy
 
         /// <summary>
         /// Runs only for selections made by the user, not during loading. A warehouse used by
-        /// another partner is refused with a message.
+        /// another partner is refused with a message and the previous selection is restored.
         /// </summary>
         private void comboBoxSyncStanowMagazyn_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -712,6 +721,9 @@ namespace erpLinker.Partnerzy
                 else
                 {
                     MessageBox.Show($"Ten magazyn jest już wybrany dla Dostawcy \"{czyInnyPartnerMaWybranyTenMag.KodPartnera}\".\n\nWirtualny magazyn może być ustawiony tylko dla jednego Dostawcy.", "Magazyn już wybrany", MessageBoxButton.OK, MessageBoxImage.Error);
+                    ladowanieUstawien = true;
+                    comboBoxSyncStanowMagazyn.SelectedItem = e.RemovedItems.Count > 0 ? e.RemovedItems[0] : null;
+                    ladowanieUstawien = false;
                     e.Handled = true;
                 }
             }
@@ -743,7 +755,7 @@ namespace erpLinker.Partnerzy
                     {
                         if (MessageBox.Show($"Rozpoznawanie produktów na dokumentach jest po innym polu, co może to spowodować problem z rozpoznawaniem towarów na synchronizowanych dokumentach\n\nCzy chcesz ustawić rozpoznawanie towarów na dokumentach po tym samym polu?", "Czy zmienić także rozpoznwanie na dokumentach?", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                         {
-                            comboBoxSyncDokumentowRozpoznajTwWg.SelectedItem = rozpProd;
+                            comboBoxSyncDokumentowRozpoznajTwWg.SelectedItem = SGTHelper.RozpoznawanieTowarow.PobierzListe().FirstOrDefault(x => x.RozpoznawanieWg == rozpProd.RozpoznawanieWg);
                         }
                     }
                 }
@@ -772,7 +784,7 @@ namespace erpLinker.Partnerzy
                     {
                         if (MessageBox.Show($"Rozpoznawanie przy synchronizacji bazy produktów jest po innym polu niż ich rozpoznawanie na dokumentach. Może to spowodować problem z rozpoznawaniem towarów podczas synchronizowania dokumentów.\n\nCzy chcesz ustawić rozpoznawanie przy synchronizacji produktów po tym samym polu?", "Czy zmienić także rozpoznwanie na dokumentach?", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                         {
-                            comboBoxSyncProduktowRozpoznawajWg.SelectedItem = rozpDok;
+                            comboBoxSyncProduktowRozpoznawajWg.SelectedItem = SGTHelper.RozpoznawanieTowarow.PobierzListe().FirstOrDefault(x => x.RozpoznawanieWg == rozpDok.RozpoznawanieWg);
                         }
                     }
                 }

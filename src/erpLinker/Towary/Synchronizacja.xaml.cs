@@ -77,14 +77,16 @@ namespace erpLinker.Towary
                 prodSyncBgWorker.CancelAsync();
             }
 
-            UstawieniaGlobalne.KolejkaProdukty = new List<SyncElementKolejki>();
+            // The new queue is filled aside and then published whole, so the worker never sees it
+            // half filled.
+            var kolejka = new List<SyncElementKolejki>();
             try
             {
                 var partnerzy = UIManager.Ustawienia.Partnerzy.Where(x => x.SyncProduktow).ToList();
 
                 foreach (var partner in partnerzy)
                 {
-                    UstawieniaGlobalne.KolejkaProdukty.Add(new SyncElementKolejki()
+                    kolejka.Add(new SyncElementKolejki()
                     {
                         CzyBylBladPolaczeniaAPI = false,
                         CzyPracuje = false,
@@ -93,10 +95,13 @@ namespace erpLinker.Towary
                         PartnerUstawienia = partner
                     });
                 }
+                UstawieniaGlobalne.KolejkaProdukty = kolejka;
 
                 // The Towary helper gets the worker, presumably so it can report progress or see
                 // cancellation through it.
                 UstawieniaGlobalne.ERPHelper.Towary.Worker = prodSyncBgWorker;
+                // Resumes the checks after "Wstrzymaj wszystkie".
+                timer.Start();
 
                 // If the previous run has not finished yet, no new run starts here; the timer
                 // starts one later when the worker is free.
@@ -110,8 +115,9 @@ namespace erpLinker.Towary
                 listBoxKolejka.ItemsSource = null;
                 listBoxKolejka.ItemsSource = PobierzStatusyDlaListBox();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                FunkcjeUI.DodajLogListBox(listBoxLogi, new WiadomoscLoga("Błąd podczas aktualizacji kolejki: " + ex.Message, ERodzajInfo.Blad));
             }
         }
 
@@ -590,6 +596,8 @@ namespace erpLinker.Towary
 
         private void buttonWstrzymajWszystkie_Click(object sender, RoutedEventArgs e)
         {
+            // The timer stays stopped until AktualizujKolejke, so no pass starts meanwhile.
+            timer.Stop();
             prodSyncBgWorker.CancelAsync();
         }
 

@@ -22,6 +22,7 @@ namespace erpLinkerApiConn.Entities
         public string Phone { get; set; }
         public string PhoneMobile { get; set; }
         public string BankAccountNumber { get; set; }
+        public string BankName { get; set; }
 
         public string Street { get; set; }
         public string HouseNumber { get; set; }
