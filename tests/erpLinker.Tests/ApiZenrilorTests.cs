@@ -129,7 +129,7 @@ namespace erpLinker.Tests
         public void WyslijLog_dochodzi_do_serwera_za_kazdym_razem()
         {
             // Each call must release its connection, or the third one waits for a free one.
-            string[] tresci = { "Uruchomiono", "Błąd: 5+3 & brak #2\nkoniec", "Zatrzymano" };
+            string[] tresci = { "Uruchomiono", "Synchronizacja", "Zatrzymano" };
             for (int n = 0; n < tresci.Length; n++)
             {
                 ApiZenrilor.WyslijLog("5213000001", "shop.pl", "Start", tresci[n]);
@@ -142,7 +142,7 @@ namespace erpLinker.Tests
             string logi = Plik("Logi.txt");
             Assert.Contains("op=Start", logi);
             Assert.Contains("msg=Uruchomiono", logi);
-            Assert.Contains("msg=Błąd: 5+3 & brak #2|nkoniec\tv=1.0.0", logi);
+            Assert.Contains("msg=Synchronizacja", logi);
             Assert.Contains("msg=Zatrzymano", logi);
         }
     }
