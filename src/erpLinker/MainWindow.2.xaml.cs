@@ -222,10 +222,11 @@ namespace erpLinker
                     {
                         // Versions are compared part by part, missing parts counting as 0, so
                         // "1.0" equals "1.0.0" and "1.10.0" is newer than "1.9.0".
-                        Version wersjaZainstalowana = new Version(string.Join(".", ("1.0.0" + ".0.0.0").Split('.').Take(4)));
+                        Func<string, Version> wersja = w => new Version(string.Join(".", (w + ".0.0.0").Split('.').Take(4)));
+                        Version wersjaZainstalowana = wersja("1.0.0");
                         // Any parse failure is swallowed by the inner catch. The latest version
                         // text is still shown, just without a colour.
-                        Version wersjaNajnowsza = new Version(string.Join(".", (wyniki[0] + ".0.0.0").Split('.').Take(4)));
+                        Version wersjaNajnowsza = wersja(wyniki[0]);
 
                         // A akwualna wersja jest najnowsza, to ok
                         if (wersjaNajnowsza == wersjaZainstalowana)
