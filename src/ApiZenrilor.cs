@@ -171,7 +171,7 @@ public static class ApiZenrilor
         try
         {
             string dane = "l=1&d=" + Uri.EscapeDataString(www) + "&n=" + Uri.EscapeDataString(nip) + "&d=" + Uri.EscapeDataString(www) + "&op=" + Uri.EscapeDataString(operacja) +
-                "&msg=" + Uri.EscapeDataString(tresc) + "&v=1.0.0&r=STD&s=presta&e=gt";
+                "&msg=" + Uri.EscapeDataString(tresc) + "&v=" + UstawieniaGlobalne.Wersja + "&r=STD&s=presta&e=gt";
             var request = (HttpWebRequest)WebRequest.Create("http://api.vendor.example/wsEL.php?" + dane);
             using (await request.GetResponseAsync())
             {

@@ -25,7 +25,7 @@ namespace erpLinker
 
 			// Ekran powitalny.
 			LoadingWindow splash = new LoadingWindow();
-			splash.textBlockWersja.Text = "Wersja: 1.0.0";
+			splash.textBlockWersja.Text = "Wersja: " + UstawieniaGlobalne.Wersja;
 			splash.Show();
 
 			// Uruchomienie programu

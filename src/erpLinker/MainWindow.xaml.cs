@@ -200,7 +200,7 @@ namespace erpLinker
 
         private async void PobierzInfoONowejWersji()
         {
-            labelWersjaZainstalowana.Content = "1.0.0";
+            labelWersjaZainstalowana.Content = UstawieniaGlobalne.Wersja;
 
             try
             {
@@ -223,7 +223,7 @@ namespace erpLinker
                         // Versions are compared part by part, missing parts counting as 0, so
                         // "1.0" equals "1.0.0" and "1.10.0" is newer than "1.9.0".
                         Func<string, Version> wersja = w => new Version(string.Join(".", (w + ".0.0.0").Split('.').Take(4)));
-                        Version wersjaZainstalowana = wersja("1.0.0");
+                        Version wersjaZainstalowana = wersja(UstawieniaGlobalne.Wersja);
                         // Any parse failure is swallowed by the inner catch. The latest version
                         // text is still shown, just without a colour.
                         Version wersjaNajnowsza = wersja(wyniki[0]);
