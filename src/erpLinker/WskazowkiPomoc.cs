@@ -102,13 +102,13 @@ namespace erpLinker
 				cLink.RequestNavigate += Hyperlink_RequestNavigate;
 
 				var wzor = new System.Windows.Controls.Image();
-				var tri = new BitmapImage();
-				tri.BeginInit();
+				var bitmapa = new BitmapImage();
+				bitmapa.BeginInit();
 				// The image is loaded from the application's embedded resources through a pack
 				// URI.
-				tri.UriSource = new Uri("pack://application:,,,/Resources/gt_towary_box.png");
-				tri.EndInit();
-				wzor.Source = tri;
+				bitmapa.UriSource = new Uri("pack://application:,,,/Resources/gt_towary_box.png");
+				bitmapa.EndInit();
+				wzor.Source = bitmapa;
 
 				var wzorInline = new InlineUIContainer(wzor);
 				cLink.Inlines.Add(wzorInline);

@@ -169,12 +169,12 @@ namespace erpLinker.Dokumenty
         {
             this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Szukanie pierwszego dostawcy do synchronizacji...", ERodzajInfo.Sync));
 
-            SyncElementKolejki pierwszeProd = null;
+            SyncElementKolejki synchronizowanyElement = null;
             ErpLinkersApiHelper apiHelper = null;
             try
             {
-                pierwszeProd = this.WyliczPierwszyDoSynchronizacji();
-                if (pierwszeProd == null)
+                synchronizowanyElement = this.WyliczPierwszyDoSynchronizacji();
+                if (synchronizowanyElement == null)
                 {
                     this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Aktualnie brak elementow do synchronizacji. Następne sprawdzenie za 60 sekund.", ERodzajInfo.StartSynchro));
                 }
@@ -182,37 +182,37 @@ namespace erpLinker.Dokumenty
                 {
                     // A progress value of -2 is a signal for ProgressChanged to rebuild the queue
                     // list. It lies outside 0..100, so it never moves the progress bar.
-                    this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Próba synchronizacji z " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
+                    this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Próba synchronizacji z " + synchronizowanyElement.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
                     // While CzyPracuje is true the queue list shows a spinner for this partner.
                     // The finally block always clears it again.
-                    pierwszeProd.CzyPracuje = true;
+                    synchronizowanyElement.CzyPracuje = true;
                     // Stamping the time now, before any work, means a failing partner also waits
                     // its full interval. Without this, the same failing partner would be picked
                     // again on every timer run.
-                    pierwszeProd.DataOstatniejOperacji = DateTime.Now;
+                    synchronizowanyElement.DataOstatniejOperacji = DateTime.Now;
 
                     #region sprawdzanie pakietu dostawcy
                     Package pakietDostawcy = null;
                     PartnerToken ptoken = new PartnerToken
                     {
                         TaxId = UstawieniaGlobalne.ERPHelper.NipPodmiotu(),
-                        Key = pierwszeProd.PartnerUstawienia.Token
+                        Key = synchronizowanyElement.PartnerUstawienia.Token
                     };
                     try
                     {
                         this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Pobieram informacje o pakiecie dostawcy", ERodzajInfo.Sync));
                         // The helper is created per run and logged out in finally. The shared
                         // ERPHelper is reconfigured per partner by UstawErpHelper.
-                        apiHelper = new ErpLinkersApiHelper(pierwszeProd.PartnerUstawienia.KodPartnera, null, null, UIManager.Ustawienia.ApiAddress, UIManager.Ustawienia.ApiProtocol);
+                        apiHelper = new ErpLinkersApiHelper(synchronizowanyElement.PartnerUstawienia.KodPartnera, null, null, UIManager.Ustawienia.ApiAddress, UIManager.Ustawienia.ApiProtocol);
                         pakietDostawcy = apiHelper.PartnersManager.CheckPartner(ptoken);
                         // A null package is treated like a connection error, so the partner turns
                         // red in the queue list.
                         if (pakietDostawcy == null) { throw new Exception("Nie udało się pobrać informacji na temat pakietu dostawcy"); }
-                        pierwszeProd.CzyBylBladPolaczeniaAPI = false;
+                        synchronizowanyElement.CzyBylBladPolaczeniaAPI = false;
                     }
                     catch (Exception ex)
                     {
-                        pierwszeProd.CzyBylBladPolaczeniaAPI = true;
+                        synchronizowanyElement.CzyBylBladPolaczeniaAPI = true;
                         // Rethrowing here skips every later step, because all of them need
                         // pakietDostawcy.
                         throw new Exception("Błąd pobierania danych z serwisu partnera: " + ex.Message);
@@ -225,8 +225,8 @@ namespace erpLinker.Dokumenty
                     #region Sprawdzanie faktur
                     try
                     {
-                        this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Sprawdzanie faktur do pobrania od " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
-                        PobierzFakturyOdDostawcy(apiHelper, ptoken, pierwszeProd.PartnerUstawienia, pakietDostawcy);
+                        this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Sprawdzanie faktur do pobrania od " + synchronizowanyElement.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
+                        PobierzFakturyOdDostawcy(apiHelper, ptoken, synchronizowanyElement.PartnerUstawienia, pakietDostawcy);
                     }
                     catch (Exception ex) { this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd przy operacji pobierania dokumentów od Dostawcy: " + ex.Message, ERodzajInfo.Blad)); }
                     if (this.docsSyncBgWorker.CancellationPending) { throw new Exception("Zatrzymano przez użytkownika"); }
@@ -236,8 +236,8 @@ namespace erpLinker.Dokumenty
 
                     try
                     {
-                        this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Sprawdzanie zamówień do wysłania dla " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
-                        WyslijZamowieniaDoDostawcy(apiHelper, pakietDostawcy, pierwszeProd.PartnerUstawienia);
+                        this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Sprawdzanie zamówień do wysłania dla " + synchronizowanyElement.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
+                        WyslijZamowieniaDoDostawcy(apiHelper, pakietDostawcy, synchronizowanyElement.PartnerUstawienia);
                     }
                     catch (Exception ex) { this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd przy operacji wysyłania dokumentów do Dostawcy: " + ex.Message, ERodzajInfo.Blad)); }
 
@@ -248,8 +248,8 @@ namespace erpLinker.Dokumenty
                     {
                         try
                         {
-                            this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Aktualizowanie flag ZD dla " + pierwszeProd.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
-                            AktualizujStatusyZD(apiHelper, ptoken, pakietDostawcy, pierwszeProd.PartnerUstawienia);
+                            this.docsSyncBgWorker.ReportProgress(-2, new WiadomoscLoga("Aktualizowanie flag ZD dla " + synchronizowanyElement.PartnerUstawienia.KodPartnera, ERodzajInfo.StartSynchro));
+                            AktualizujStatusyZD(apiHelper, ptoken, pakietDostawcy, synchronizowanyElement.PartnerUstawienia);
                         }
                         catch (Exception ex) { this.docsSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Błąd przy operacji aktualizowania flag ZD: " + ex.Message, ERodzajInfo.Blad)); }
                     }
@@ -270,9 +270,9 @@ namespace erpLinker.Dokumenty
             finally
             {
                 // A partner only counts as working for the length of this run.
-                if (pierwszeProd != null)
+                if (synchronizowanyElement != null)
                 {
-                    pierwszeProd.CzyPracuje = false;
+                    synchronizowanyElement.CzyPracuje = false;
                 }
 
                 try
@@ -853,15 +853,15 @@ preDokument.Produkty)
                 return lista.First();
             }
 
-            List<SyncElementKolejki> icons = UstawieniaGlobalne.KolejkaDokumenty.OrderBy(x => x.DataOstatniejOperacji).ToList();
-            foreach (SyncElementKolejki i in icons)
+            List<SyncElementKolejki> posortowane = UstawieniaGlobalne.KolejkaDokumenty.OrderBy(x => x.DataOstatniejOperacji).ToList();
+            foreach (SyncElementKolejki element in posortowane)
             {
                 DateTime dzis = DateTime.Now;
                 // The cast holds because the first branch returns whenever any entry has a null
                 // date.
-                if (dzis.Subtract((DateTime)i.DataOstatniejOperacji).TotalMinutes >= i.PartnerUstawienia.SyncDokumentowInterwal)
+                if (dzis.Subtract((DateTime)element.DataOstatniejOperacji).TotalMinutes >= element.PartnerUstawienia.SyncDokumentowInterwal)
                 {
-                    return i;
+                    return element;
                 }
 
             }

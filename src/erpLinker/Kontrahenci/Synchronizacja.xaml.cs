@@ -128,7 +128,7 @@ namespace erpLinker.Kontrahenci
         {
             khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Szukanie pierwszego partnera do synchronizacji...", ERodzajInfo.Sync));
             SyncElementKolejki elKol = null;
-            ErpLinkersApiHelper hlprApi = null;
+            ErpLinkersApiHelper apiHelper = null;
             try
             {
                 elKol = WyliczPierwszyDoSynchronizacji();
@@ -153,8 +153,8 @@ namespace erpLinker.Kontrahenci
                 try
                 {
                     khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Pobieram informacje o pakiecie partnera", ERodzajInfo.Sync));
-                    hlprApi = new ErpLinkersApiHelper(elKol.PartnerUstawienia.KodPartnera, null, null, UIManager.Ustawienia.ApiAddress, UIManager.Ustawienia.ApiProtocol);
-                    hlprApi.PartnersManager.CheckPartner(parTok);
+                    apiHelper = new ErpLinkersApiHelper(elKol.PartnerUstawienia.KodPartnera, null, null, UIManager.Ustawienia.ApiAddress, UIManager.Ustawienia.ApiProtocol);
+                    apiHelper.PartnersManager.CheckPartner(parTok);
                     elKol.CzyBylBladPolaczeniaAPI = false;
                 }
                 catch (Exception ex)
@@ -164,7 +164,7 @@ namespace erpLinker.Kontrahenci
                     // this partner in DarkRed after the pass ends.
                     throw new Exception("Błąd pobierania danych z serwisu partnera: " + ex.Message);
                 }
-                ListInfo li = hlprApi.CustomersManager.GetListInfo(parTok);
+                ListInfo li = apiHelper.CustomersManager.GetListInfo(parTok);
                 if (li == null)
                 {
                     throw new Exception("Informacja o liście kontrahentów zwrócona przez serwis jest pusta");
@@ -182,7 +182,7 @@ namespace erpLinker.Kontrahenci
                         // already been requested is still processed up to the next customer check.
                         if (khSyncBgWorker.CancellationPending)
                         { break; }
-                        List<Customer> pageCustomers = hlprApi.CustomersManager.GetList(i, parTok);
+                        List<Customer> pageCustomers = apiHelper.CustomersManager.GetList(i, parTok);
                         for (int j = 0; j < pageCustomers.Count; j++)
                         {
                             // Idx goes up before the cancellation check, so the "Pobrano" count
@@ -197,16 +197,16 @@ namespace erpLinker.Kontrahenci
                                 // matching customer. Matching follows the partner's
                                 // RozpoznawanieKontrahentow setting, and zero or less means a new
                                 // customer is added.
-                                int lp = UstawieniaGlobalne.ERPHelper.Klienci.CzyIstnieje(preKlient, elKol.PartnerUstawienia.RozpoznawanieKontrahentow);
-                                if (lp > 0)
+                                int khId = UstawieniaGlobalne.ERPHelper.Klienci.CzyIstnieje(preKlient, elKol.PartnerUstawienia.RozpoznawanieKontrahentow);
+                                if (khId > 0)
                                 {
-                                    UstawieniaGlobalne.ERPHelper.Klienci.Aktualizuj(lp, preKlient, false);
+                                    UstawieniaGlobalne.ERPHelper.Klienci.Aktualizuj(khId, preKlient, false);
                                     khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Zaktualizowano kontrahenta " + preKlient.Symbol + " " + preKlient.Nazwa, ERodzajInfo.Sukces));
                                 }
                                 else
                                 {
-                                    lp = UstawieniaGlobalne.ERPHelper.Klienci.Dodaj(preKlient,false);
-                                    if (lp > 0)
+                                    khId = UstawieniaGlobalne.ERPHelper.Klienci.Dodaj(preKlient,false);
+                                    if (khId > 0)
                                     {
                                         khSyncBgWorker.ReportProgress(0, new WiadomoscLoga("Dodano kontrahenta " + preKlient.Symbol + " " + preKlient.Nazwa, ERodzajInfo.Sukces));
                                     }
@@ -260,8 +260,8 @@ namespace erpLinker.Kontrahenci
                 {
                     // The logout is wrapped in its own try because a failure while closing the
                     // session must not replace the result of the pass.
-                    if (hlprApi != null)
-                        hlprApi.Executor.Logout();
+                    if (apiHelper != null)
+                        apiHelper.Executor.Logout();
                 }
                 catch (Exception) { }
             }
@@ -316,8 +316,8 @@ namespace erpLinker.Kontrahenci
             {
                 // Items are cast to ListBoxItem, so anything else in the log list throws, and the
                 // catch then leaves the clipboard unchanged.
-                string[] itmsarr = this.listBoxLogi.Items.Cast<ListBoxItem>().Select(i => i.Content.ToString()).ToArray();
-                Clipboard.SetText(String.Join(Environment.NewLine, itmsarr));
+                string[] logi = this.listBoxLogi.Items.Cast<ListBoxItem>().Select(i => i.Content.ToString()).ToArray();
+                Clipboard.SetText(String.Join(Environment.NewLine, logi));
             }
             catch (Exception)
             { }
@@ -375,10 +375,10 @@ namespace erpLinker.Kontrahenci
                 // wybierz najdawniej synchronizowany, który odczekał już swój interwał
                 foreach (SyncElementKolejki el in UstawieniaGlobalne.KolejkaKontrahenci.OrderBy(x => x.DataOstatniejOperacji).ToList())
                 {
-                    DateTime flg = DateTime.Now;
+                    DateTime teraz = DateTime.Now;
                     // Example: with an interval of 30 and a last run 31 minutes ago, this partner
                     // is returned.
-                    if (flg.Subtract(el.DataOstatniejOperacji.Value).TotalMinutes >= el.PartnerUstawienia.SyncKontrahentowInterwal)
+                    if (teraz.Subtract(el.DataOstatniejOperacji.Value).TotalMinutes >= el.PartnerUstawienia.SyncKontrahentowInterwal)
                     {
                         return el;
                     }

@@ -437,8 +437,8 @@ namespace erpLinker.Partnerzy
 
         private void labelZglosBlad_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            var zglosSugestieWindow = new ZglosBladWindow(UstawieniaGlobalne.ERPHelper.NipPodmiotu(), "Lista Partnerów");
-            zglosSugestieWindow.ShowDialog();
+            var zglosBladWindow = new ZglosBladWindow(UstawieniaGlobalne.ERPHelper.NipPodmiotu(), "Lista Partnerów");
+            zglosBladWindow.ShowDialog();
         }
 
         private void NumberValidationTextBox(object sender, TextCompositionEventArgs e)

@@ -624,8 +624,8 @@ namespace erpLinker.Towary
                 var teraz = DateTime.Now;
                 // Value is safe to use here: every entry with a null date has already been
                 // returned above.
-                double diff1 = teraz.Subtract(s.DataOstatniejOperacji.Value).TotalMinutes;
-                if (diff1 >= s.PartnerUstawienia.SyncProduktowInterwal)
+                double minelo = teraz.Subtract(s.DataOstatniejOperacji.Value).TotalMinutes;
+                if (minelo >= s.PartnerUstawienia.SyncProduktowInterwal)
                 {
                     return s;
                 }
@@ -910,33 +910,33 @@ namespace erpLinker.Towary
             var s = new List<KolejkaListBoxItem>();
             foreach (var k in UstawieniaGlobalne.KolejkaProdukty)
             {
-                var xx = new KolejkaListBoxItem();
-                xx.Name = k.PartnerUstawienia.KodPartnera;
+                var ikona = new KolejkaListBoxItem();
+                ikona.Name = k.PartnerUstawienia.KodPartnera;
 
                 // A red dot overrides green. An entry with no operation and no error keeps a null
                 // colour, shown gray by TargetNullValue.
                 if (k.DataOstatniejOperacji != null)
                 {
-                    xx.Color = "DarkGreen";
+                    ikona.Color = "DarkGreen";
                 }
                 if (k.CzyBylBladPolaczeniaAPI)
                 {
-                    xx.Color = "DarkRed";
+                    ikona.Color = "DarkRed";
                 }
 
                 if (k.CzyPracuje)
                 {
                     // The values are Visibility names, passed as strings to the template bindings.
-                    xx.ShowSpinner = "Visible";
-                    xx.ShowDot = "Collapsed";
+                    ikona.ShowSpinner = "Visible";
+                    ikona.ShowDot = "Collapsed";
                 }
                 else
                 {
-                    xx.ShowSpinner = "Collapsed";
-                    xx.ShowDot = "Visible";
+                    ikona.ShowSpinner = "Collapsed";
+                    ikona.ShowDot = "Visible";
                 }
 
-                s.Add(xx);
+                s.Add(ikona);
             }
 
             return s;

@@ -283,9 +283,9 @@ namespace erpLinker.Ustawienia
 
                     MessageBox.Show("Zapisano ustawienia", "Zapisano", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
-                catch (Exception xx)
+                catch (Exception ex)
                 {
-                    MessageBox.Show("Błąd podczas zapisu:\n\n" + xx.Message, "Błąd zapisu", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show("Błąd podczas zapisu:\n\n" + ex.Message, "Błąd zapisu", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
 
                 // Runs even after a failed save, so the timers restart from whatever values the
