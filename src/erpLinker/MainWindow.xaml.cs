@@ -652,13 +652,6 @@ namespace erpLinker
 
         private void comboBoxPodmiotErp_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (e.AddedItems.Count > 0)
-            {
-                var podmiot = e.AddedItems[0];
-
-                var podmiotStr = comboBoxPodmiotErp.SelectedValue.ToString();
-            }
-
             // SelectedValue is null when the items are cleared while the list is refilled, so no
             // login query runs in that case.
             if (comboBoxPodmiotErp.SelectedValue != null)

@@ -571,7 +571,8 @@ namespace erpLinker.Dokumenty
                 this.UstawErpHelper(partnerUstawienia);
                 // An unknown supplier NIP silently skips the status update, unlike the sending
                 // step, which throws.
-                int idDostawcy = UstawieniaGlobalne.ERPHelper.Klienci.CzyIstnieje(pakietPartnera.BillingTaxId, ERozpoznajKontrahentaWg.NIP); if (idDostawcy > 0)
+                int idDostawcy = UstawieniaGlobalne.ERPHelper.Klienci.CzyIstnieje(pakietPartnera.BillingTaxId, ERozpoznajKontrahentaWg.NIP);
+                if (idDostawcy > 0)
                 {
                     DateTime dLimit = DateTime.Now.AddDays(-pakietPartnera.DocumentsBackupDays);
                     List<DbRetUni> listaZD = new List<DbRetUni>();
@@ -813,8 +814,7 @@ namespace erpLinker.Dokumenty
                 preDokument.Kategoria = ustawieniaPartnera.Kategoria;
                 if (ustawieniaPartnera.Dokumenty_RozpoznawanieProduktow == ERozpoznajTowarWg.IndeksKontrahenta)
                 {
-                    foreach (var produkt in
-preDokument.Produkty)
+                    foreach (var produkt in preDokument.Produkty)
                     {
                         // With supplier-index matching, the supplier's symbol is copied to
                         // SymbolDostawcy so that products match on it.

@@ -815,7 +815,7 @@ namespace erpLinker.Towary
                 {
                     using (WebClient webClient = new WebClient())
                     {
-                        preTw.Zdjecia.Add((webClient.DownloadData(product.Image_2)));
+                        preTw.Zdjecia.Add(webClient.DownloadData(product.Image_2));
                     }
                 }
             }
@@ -825,7 +825,7 @@ namespace erpLinker.Towary
                 {
                     using (WebClient webClient = new WebClient())
                     {
-                        preTw.Zdjecia.Add((webClient.DownloadData(product.Image_3)));
+                        preTw.Zdjecia.Add(webClient.DownloadData(product.Image_3));
                     }
                 }
             }
@@ -835,7 +835,7 @@ namespace erpLinker.Towary
                 {
                     using (WebClient webClient = new WebClient())
                     {
-                        preTw.Zdjecia.Add((webClient.DownloadData(product.Image_4)));
+                        preTw.Zdjecia.Add(webClient.DownloadData(product.Image_4));
                     }
                 }
             }
@@ -845,7 +845,7 @@ namespace erpLinker.Towary
                 {
                     using (WebClient webClient = new WebClient())
                     {
-                        preTw.Zdjecia.Add((webClient.DownloadData(product.Image_5)));
+                        preTw.Zdjecia.Add(webClient.DownloadData(product.Image_5));
                     }
                 }
             }
@@ -855,7 +855,7 @@ namespace erpLinker.Towary
                 {
                     using (WebClient webClient = new WebClient())
                     {
-                        preTw.Zdjecia.Add((webClient.DownloadData(product.Image_6)));
+                        preTw.Zdjecia.Add(webClient.DownloadData(product.Image_6));
                     }
                 }
             }
@@ -865,7 +865,7 @@ namespace erpLinker.Towary
                 {
                     using (WebClient webClient = new WebClient())
                     {
-                        preTw.Zdjecia.Add((webClient.DownloadData(product.Image_7)));
+                        preTw.Zdjecia.Add(webClient.DownloadData(product.Image_7));
                     }
                 }
             }
@@ -875,7 +875,7 @@ namespace erpLinker.Towary
                 {
                     using (WebClient webClient = new WebClient())
                     {
-                        preTw.Zdjecia.Add((webClient.DownloadData(product.Image_8)));
+                        preTw.Zdjecia.Add(webClient.DownloadData(product.Image_8));
                     }
                 }
             }
@@ -885,7 +885,7 @@ namespace erpLinker.Towary
                 {
                     using (WebClient webClient = new WebClient())
                     {
-                        preTw.Zdjecia.Add((webClient.DownloadData(product.Image_9)));
+                        preTw.Zdjecia.Add(webClient.DownloadData(product.Image_9));
                     }
                 }
             }
@@ -895,7 +895,7 @@ namespace erpLinker.Towary
                 {
                     using (WebClient webClient = new WebClient())
                     {
-                        preTw.Zdjecia.Add((webClient.DownloadData(product.Image_10)));
+                        preTw.Zdjecia.Add(webClient.DownloadData(product.Image_10));
                     }
                 }
             }
