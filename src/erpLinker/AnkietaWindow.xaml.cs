@@ -171,9 +171,6 @@ namespace erpLinker
 
                 ankieta.Opinia = textBoxPytanie13.Text;
 
-                ankieta.Wspomaganie_Pracy = Pytanie9.Ocena;
-                ankieta.Uzywa_Innych_Note = Pytanie10.Uwagi;
-
                 //WYBRANE POWODY
                 if (checkBoxWyborBo1.IsChecked == true)
                 {
